@@ -1,0 +1,9 @@
+namespace Agilent.Instrument.Api
+{
+    public abstract class InstrumentApi : ApiBase
+    {
+        public InstrumentApi()
+        { 
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+
+namespace Agilent.Instrument.Api
+{
+    [DataContract]
+    public abstract class Measurement : ApiBase
+    {
+        public Measurement()
+        { 
+        }
+    }
+}
