@@ -7,7 +7,7 @@ using System.Security.Permissions;
 namespace Agilent.Instrument.Api
 {
     public delegate void ActionCompleted(string actionName);
-    public abstract class ApiBase : MarshalByRefObject
+    public abstract class ApiBase : MarshalByRefObject, IApi
     {
         public event PropertyChanged PropertyChanged
         {
@@ -112,6 +112,150 @@ namespace Agilent.Instrument.Api
             return false;
         }
 
+        #region IApi typed properties
+
+        public void GetProperty(string propName, out double val)
+        {
+            val = GetProperty<double>(propName);
+        }
+
+        public void GetProperty(string propName, out List<double> val)
+        {
+            val = GetProperty<List<double>>(propName);
+        }
+
+        public void GetProperty(string propName, out float val)
+        {
+            val = GetProperty<float>(propName);
+        }
+
+        public void GetProperty(string propName, out List<float> val)
+        {
+            val = GetProperty<List<float>>(propName);
+        }
+
+        public void GetProperty(string propName, out int val)
+        {
+            val = GetProperty<int>(propName);
+        }
+
+        public void GetProperty(string propName, out List<int> val)
+        {
+            val = GetProperty<List<int>>(propName);
+        }
+
+        public void GetProperty(string propName, out long val)
+        {
+            val = GetProperty<long>(propName);
+        }
+
+        public void GetProperty(string propName, out List<long> val)
+        {
+            val = GetProperty<List<long>>(propName);
+        }
+
+        public void GetProperty(string propName, out bool val)
+        {
+            val = GetProperty<bool>(propName);
+        }
+
+        public void GetProperty(string propName, out List<bool> val)
+        {
+            val = GetProperty<List<bool>>(propName);
+        }
+
+        public void GetProperty(string propName, out short val)
+        {
+            val = GetProperty<short>(propName);
+        }
+
+        public void GetProperty(string propName, out List<short> val)
+        {
+            val = GetProperty<List<short>>(propName);
+        }
+
+        public void GetProperty(string propName, out object val)
+        {
+            val = GetProperty<object>(propName);
+        }
+
+        public void GetProperty(string propName, out List<object> val)
+        {
+            val = GetProperty<List<object>>(propName);
+        }
+
+        public void SetProperty(string propName, double val)
+        {
+            SetProperty<double>(propName, val);
+        }
+
+        public void SetProperty(string propName, List<double> val)
+        {
+            SetProperty<List<double>>(propName, val);
+        }
+
+        public void SetProperty(string propName, float val)
+        {
+            SetProperty<float>(propName, val);
+        }
+
+        public void SetProperty(string propName, List<float> val)
+        {
+            SetProperty<List<float>>(propName, val);
+        }
+
+        public void SetProperty(string propName, int val)
+        {
+            SetProperty<int>(propName, val);
+        }
+
+        public void SetProperty(string propName, List<int> val)
+        {
+            SetProperty<List<int>>(propName, val);
+        }
+
+        public void SetProperty(string propName, long val)
+        {
+            SetProperty<long>(propName, val);
+        }
+
+        public void SetProperty(string propName, List<long> val)
+        {
+            SetProperty<List<long>>(propName, val);
+        }
+
+        public void SetProperty(string propName, bool val)
+        {
+            SetProperty<bool>(propName, val);
+        }
+
+        public void SetProperty(string propName, List<bool> val)
+        {
+            SetProperty<List<bool>>(propName, val);
+        }
+
+        public void SetProperty(string propName, short val)
+        {
+            SetProperty<short>(propName, val);
+        }
+
+        public void SetProperty(string propName, List<short> val)
+        {
+            SetProperty<List<short>>(propName, val);
+        }
+
+        public void SetProperty(string propName, object val)
+        {
+            SetProperty<object>(propName, val);
+        }
+
+        public void SetProperty(string propName, List<object> val)
+        {
+            SetProperty<List<object>>(propName, val);
+        }
+
+        #endregion
+
         public virtual void DoAction(string actionName, object[] args)
         {
             if (_actionDelegates.ContainsKey(actionName))
@@ -146,7 +290,7 @@ namespace Agilent.Instrument.Api
         protected void RaisePropertyChanged(string propName, object val)
         {
             // Notify anyone who registered a callback with us.
-            if (_propertyChangeNotify != null)
+            if (_propertyChangeNotify != null && PropertyChangeNotifyList.Contains(propName))
             {
                 foreach (Delegate del in _propertyChangeNotify.GetInvocationList())
                 {

@@ -42,7 +42,7 @@ namespace Agilent.Instrument.Api
         void GetProperty(string propName, out List<int> val);
 
         [OperationContract(Name = "GetLong")]
-        void GetProeprty(string propName, out long val);
+        void GetProperty(string propName, out long val);
 
         [OperationContract(Name = "GetLongArray")]
         void GetProperty(string propName, out List<long> val);
@@ -63,7 +63,7 @@ namespace Agilent.Instrument.Api
         void GetProperty(string propName, out object val);
 
         [OperationContract(Name = "GetRefArray")]
-        void GetProeprty(string propName, out List<object> val);
+        void GetProperty(string propName, out List<object> val);
 
         [OperationContract(Name = "SetDouble")]
         void SetProperty(string propName, double val);
@@ -84,7 +84,7 @@ namespace Agilent.Instrument.Api
         void SetProperty(string propName, List<int> val);
 
         [OperationContract(Name = "SetLong")]
-        void SetProeprty(string propName, long val);
+        void SetProperty(string propName, long val);
 
         [OperationContract(Name = "SetLongArray")]
         void SetProperty(string propName, List<long> val);
@@ -102,10 +102,10 @@ namespace Agilent.Instrument.Api
         void SetProperty(string propName, List<short> val);
 
         [OperationContract(Name = "SetRef")]
-        void setProperty(string propName, object val);
+        void SetProperty(string propName, object val);
 
         [OperationContract(Name = "SetRefArray")]
-        void SetProeprty(string propName, List<object> val);
+        void SetProperty(string propName, List<object> val);
 
         [OperationContract]
         void DoAction(string actionName, object[] args);
