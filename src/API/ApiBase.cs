@@ -64,7 +64,7 @@ namespace Agilent.Instrument.Api
             PropertyChangeNotifyList = new List<string>();
         }
 
-        [EnvironmentPermissionAttribute(System.Security.Permissions.SecurityAction.LinkDemand, Unrestricted = false)]
+        [EnvironmentPermission(SecurityAction.LinkDemand, Unrestricted = false)]
         public override object InitializeLifetimeService()
         {
             return null;
