@@ -398,11 +398,11 @@ namespace Agilent.Instrument.Api
     public abstract class PropertyChangedSink : MarshalByRefObject
     {
         /// <summary>
-        /// / FirePropertyChanged is called by the Guest App
+        /// FirePropertyChanged is called by the Guest App
         /// </summary>
         public void FirePropertyChanged(string paramKey, object value)
         {
-                OnNotifyPropertyChanged(paramKey, value);
+            OnNotifyPropertyChanged(paramKey, value);
         }
         protected abstract void OnNotifyPropertyChanged(string paramKey, object value);
     }
@@ -410,7 +410,7 @@ namespace Agilent.Instrument.Api
     public abstract class ActionCompletedSink : MarshalByRefObject
     {
         /// <summary>
-        /// / FireActionCompleted is called by the Guest App
+        /// FireActionCompleted is called by the Guest App
         /// </summary>
         public void FireActionCompleted(string actionName)
         {

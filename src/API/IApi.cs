@@ -8,8 +8,8 @@ namespace Agilent.Instrument.Api
 
 
     /// <summary>
-    /// Base interface which all Api  across instruments 
-    /// and applications.
+    /// Base interface which all Apis across instruments
+    /// and applications implement.
     /// </summary>
     [ServiceContract]
     public interface IApi
