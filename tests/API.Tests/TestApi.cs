@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Agilent.Instrument.Api;
 
 namespace Agilent.Instrument.Api.Tests
 {
